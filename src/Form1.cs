@@ -2,8 +2,6 @@ namespace Taltalia {
     using System;
     using System.Windows.Forms;
     
-    using Taltalia.Properties;
-    
     /**
      * Main form which contains the display and the main menu.
      */
