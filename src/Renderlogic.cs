@@ -235,7 +235,6 @@ namespace Taltalia
             gl.glBlendFunc(GL.GL_SRC_ALPHA, GL.GL_ONE_MINUS_SRC_ALPHA);
             gl.glEnable(GL.GL_CULL_FACE);
             gl.glCullFace(GL.GL_BACK);
-            gl.glEnable(GL.GL_TEXTURE_1D);
             gl.glEnable(GL.GL_TEXTURE_2D);
             gl.glEnable(GL.GL_TEXTURE_3D);
             gl.glClearColor(clearR, clearG, clearB, 0.0f);
