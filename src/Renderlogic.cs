@@ -184,9 +184,9 @@ namespace Taltalia
             glcontrol = Control;
             // OpenGL API
             gl = Control.GetGL();
-            clearR = 0f;
-            clearG = 0f;
-            clearB = 0f;
+            clearR = ClearColor.R / 255f;
+            clearG = ClearColor.G / 255f;
+            clearB = ClearColor.B / 255f;
             transferFunctionTextureHandle = 0;
             volumeTextureHandle = 0;
             // Initialisierung der Parameter
