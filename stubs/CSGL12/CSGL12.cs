@@ -241,8 +241,6 @@ namespace CSGL12
                 if (OpenGLStarted != null)
                     OpenGLStarted(this);
             }
-            else
-                glXMakeCurrent(gl.display, Handle, context);
             base.OnPaint(e);
         }
 
