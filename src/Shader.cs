@@ -89,7 +89,7 @@ namespace Taltalia
             // A failed shader is deleted and 0 returned instead of the unusable handle.
             if (compiled[0] != 1)
             {
-                getLog(shader);
+                getLog(shader, true);
                 gl.glDeleteShader(shader);
                 shader = 0;
                 Console.WriteLine("Shader compilation failed");
@@ -113,7 +113,7 @@ namespace Taltalia
             // After a failed link program stays 0, so bind() then leaves no program active.
             if (linked[0] != 1)
             {
-                getLog(program);
+                getLog(program, false);
                 gl.glDeleteProgram(program);
                 program = 0;
                 Console.WriteLine("Program linking failed");
@@ -122,11 +122,15 @@ namespace Taltalia
             Renderlogic.getError(gl);
         }
 
-        private void getLog(int handle)
+        private void getLog(int handle, bool isShader)
         {
             string logBuffer = new String(' ', 8048);
             int length = 0;
-            gl.glGetProgramInfoLog(handle, 8048, ref length, logBuffer);
+            // A shader's log and a program's log are queried by different calls.
+            if (isShader)
+                gl.glGetShaderInfoLog(handle, 8048, ref length, logBuffer);
+            else
+                gl.glGetProgramInfoLog(handle, 8048, ref length, logBuffer);
 
             if (length > 0)
                 Console.Write(logBuffer);

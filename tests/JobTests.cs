@@ -48,6 +48,17 @@ public class JobTests
         // Any shader that failed to compile or link, and any GL error, would be printed here too.
         Assert.Equal("FBO COMPLETE\nFBO COMPLETE\n", v.StartOutput.Replace("\r", ""));
         Assert.True(v.Run(() => Viewer.Get<Timer>(v.Form, "invalidtimer").Enabled));
+
+        // A shader that fails to compile prints the compiler's log.
+        string broken = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString());
+        File.WriteAllText(broken + ".vert", "void main() { gl_Position = ftransform() }");
+        File.WriteAllText(broken + ".frag", "void main() { gl_FragColor = vec4(1.0); }");
+        var log = new StringWriter();
+        TextWriter output = Console.Out;
+        Console.SetOut(log);
+        v.Run(() => new Shader(broken, Viewer.Get<CSGL12.GL>(v.Logic, "gl")).delete());
+        Console.SetOut(output);
+        Assert.Contains("syntax error", log.ToString());
     }
 
     [Fact]

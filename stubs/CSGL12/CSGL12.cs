@@ -130,7 +130,8 @@ namespace CSGL12
         public void glAttachShader(int program, int shader) { N.glAttachShader(program, shader); }
         public void glLinkProgram(int program) { N.glLinkProgram(program); }
         public void glGetProgramiv(int program, int pname, int[] param) { N.glGetProgramiv(program, pname, param); }
-        public void glGetProgramInfoLog(int program, int bufSize, ref int length, string infoLog) { N.glGetProgramInfoLog(program, bufSize, ref length, infoLog); }
+        public void glGetProgramInfoLog(int program, int bufSize, ref int length, string infoLog) { byte[] log = new byte[bufSize]; N.glGetProgramInfoLog(program, bufSize, ref length, log); fill(infoLog, log, length); }
+        public void glGetShaderInfoLog(int shader, int bufSize, ref int length, string infoLog) { byte[] log = new byte[bufSize]; N.glGetShaderInfoLog(shader, bufSize, ref length, log); fill(infoLog, log, length); }
         public void glDeleteProgram(int program) { N.glDeleteProgram(program); }
         public void glUseProgram(int program) { N.glUseProgram(program); }
         public int glGetAttribLocation(int program, string name) { return N.glGetAttribLocation(program, name); }
@@ -139,6 +140,15 @@ namespace CSGL12
         public void glUniform1f(int location, float v0) { N.glUniform1f(location, v0); }
         public void glUniform3f(int location, float v0, float v1, float v2) { N.glUniform3f(location, v0, v1, v2); }
         public void glUniformMatrix4fv(int location, int count, byte transpose, float[] value) { N.glUniformMatrix4fv(location, count, transpose, value); }
+
+        // The callers hand in a string of the buffer's size and read the log from it, so the log's
+        // characters are written into that string.
+        private static void fill(string buffer, byte[] log, int length)
+        {
+            GCHandle pinned = GCHandle.Alloc(buffer, GCHandleType.Pinned);
+            Marshal.Copy(Array.ConvertAll(log, b => (char)b), 0, pinned.AddrOfPinnedObject(), Math.Min(length, buffer.Length));
+            pinned.Free();
+        }
 
         private static class N
         {
@@ -190,7 +200,8 @@ namespace CSGL12
             [DllImport(Lib)] public static extern void glAttachShader(int program, int shader);
             [DllImport(Lib)] public static extern void glLinkProgram(int program);
             [DllImport(Lib)] public static extern void glGetProgramiv(int program, int pname, int[] param);
-            [DllImport(Lib)] public static extern void glGetProgramInfoLog(int program, int bufSize, ref int length, string infoLog);
+            [DllImport(Lib)] public static extern void glGetProgramInfoLog(int program, int bufSize, ref int length, byte[] infoLog);
+            [DllImport(Lib)] public static extern void glGetShaderInfoLog(int shader, int bufSize, ref int length, byte[] infoLog);
             [DllImport(Lib)] public static extern void glDeleteProgram(int program);
             [DllImport(Lib)] public static extern void glUseProgram(int program);
             [DllImport(Lib)] public static extern int glGetAttribLocation(int program, string name);
