@@ -487,12 +487,10 @@ namespace Taltalia
 
                     for (int k = fromIndex0255; k <= toIndex0255; k++ )
                     {
-                        // When two keys truncate to the same slot, the divisor is zero and 0/0
-                        // gives NaN. linBlendCol clamps with Math.Max(Math.Min(NaN, 1.0), 0.0),
-                        // and Math.Max returns NaN when one argument is NaN, so the NaN weight
-                        // reaches the (int) casts, which yield an unspecified value in .NET
-                        // Framework.
-                        double weight = (k - fromIndex0255) / (double)(toIndex0255 - fromIndex0255);
+                        // When two keys truncate to the same slot, the divisor would be zero, so
+                        // that slot takes the right point's colour, as a slot at a segment's end
+                        // does.
+                        double weight = toIndex0255 == fromIndex0255 ? 1.0 : (k - fromIndex0255) / (double)(toIndex0255 - fromIndex0255);
                         Color blended = linBlendCol(previtem.Value.Value, item.Value, weight);
                         retarray[4 * k]     = blended.R / 255.0f;
                         retarray[4 * k + 1] = blended.G / 255.0f;

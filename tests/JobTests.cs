@@ -334,6 +334,20 @@ public class JobTests
         v.Click(v.Transfer, "mitImport");
         float[] rgba = v.Run(() => v.Transfer.generateRGBATransferFunction(3, TransferModifier.InterpolateMode.Linear));
         Assert.Equal(new[] { 0f, 0f, 0f, 0f, 1f, 0f, 0f, 1f, 0f, 0f, 1f, 0f }, rgba);
+
+        // Two points closer than one entry of the view's table: the later one fills that entry.
+        using (var w = new BinaryWriter(File.Create(path)))
+        {
+            w.Write(4);
+            w.Write(0.0); w.Write(new byte[] { 0, 0, 0, 0 });
+            w.Write(0.5); w.Write(new byte[] { 255, 255, 0, 0 });
+            w.Write(0.50001); w.Write(new byte[] { 255, 0, 0, 255 });
+            w.Write(1.0); w.Write(new byte[] { 255, 0, 0, 0 });
+        }
+        v.Answer(dialog => Viewer.Choose(dialog, path));
+        v.Click(v.Transfer, "mitImport");
+        rgba = v.Run(() => v.Transfer.generateRGBATransferFunction(4096, TransferModifier.InterpolateMode.Linear));
+        Assert.Equal(new[] { 0f, 0f, 1f, 1f }, rgba.Skip(4 * 2047).Take(4));
     }
 
     [Fact]
