@@ -14,41 +14,44 @@ namespace Taltalia
 
         public Dat3dTexture(String FileName)
         {
-            FileStream filestream = new FileStream(FileName, FileMode.Open, FileAccess.Read);
-            BinaryReader br = new BinaryReader(filestream);
-            dimx = br.ReadUInt16();
-            dimy = br.ReadUInt16();
-            dimz = br.ReadUInt16();
-            int anzahl = dimx * dimy * dimz;
-
-            UInt16[] templist = new UInt16[anzahl];
-            UInt16 maxGrau = UInt16.MaxValue;
-            UInt16 minGrau = 0;
-            int i;
-
-            for (i = 0; i < anzahl; i++)
+            // The file is closed when the constructor ends, also when a read or the check throws.
+            using (FileStream filestream = new FileStream(FileName, FileMode.Open, FileAccess.Read))
             {
-                templist[i] = br.ReadUInt16();
-                // Despite the names, maxGrau ends up holding the smallest value and minGrau the
-                // largest.
-                if (templist[i] < maxGrau)
-                    maxGrau = templist[i];
-                if (templist[i] > minGrau)
-                    minGrau = templist[i];
-            }
+                BinaryReader br = new BinaryReader(filestream);
+                dimx = br.ReadUInt16();
+                dimy = br.ReadUInt16();
+                dimz = br.ReadUInt16();
+                int anzahl = dimx * dimy * dimz;
 
-            // A flat volume would make the scaling divisor zero.
-            if (maxGrau == minGrau)
-                throw new ArgumentException("Die geladene Datei hat keine darstellbaren Daten");
+                UInt16[] templist = new UInt16[anzahl];
+                UInt16 maxGrau = UInt16.MaxValue;
+                UInt16 minGrau = 0;
+                int i;
 
-            dataarr = new float[anzahl];
+                for (i = 0; i < anzahl; i++)
+                {
+                    templist[i] = br.ReadUInt16();
+                    // Despite the names, maxGrau ends up holding the smallest value and minGrau the
+                    // largest.
+                    if (templist[i] < maxGrau)
+                        maxGrau = templist[i];
+                    if (templist[i] > minGrau)
+                        minGrau = templist[i];
+                }
 
-            double dif = minGrau - maxGrau;
-            for (i = 0; i < templist.Length; i++)
-            {
-                // Maps the smallest value to 0 and the largest to 1, e.g. range 100..300, value
-                // 200 gives 0.5.
-                dataarr[i] = (float)((templist[i] - maxGrau) / dif);
+                // A flat volume would make the scaling divisor zero.
+                if (maxGrau == minGrau)
+                    throw new ArgumentException("Die geladene Datei hat keine darstellbaren Daten");
+
+                dataarr = new float[anzahl];
+
+                double dif = minGrau - maxGrau;
+                for (i = 0; i < templist.Length; i++)
+                {
+                    // Maps the smallest value to 0 and the largest to 1, e.g. range 100..300, value
+                    // 200 gives 0.5.
+                    dataarr[i] = (float)((templist[i] - maxGrau) / dif);
+                }
             }
         }
 

@@ -574,25 +574,24 @@ namespace Taltalia
 
                 // File layout: an Int32 point count, then for each point an 8-byte double key
                 // followed by the A, R, G, B bytes, matching mitExport_Click. A repeated key makes
-                // SortedList.Add throw.
-                System.IO.FileStream stream = new System.IO.FileStream(diag.FileName, System.IO.FileMode.Open);
-                
-                byte[] buffer = new byte[4];
-                stream.Read(buffer, 0, buffer.Length);
-                int length = BitConverter.ToInt32(buffer, 0);
-                
-                for (int k=0; k < length; k++)
+                // SortedList.Add throw, and the file is closed all the same.
+                using (System.IO.FileStream stream = new System.IO.FileStream(diag.FileName, System.IO.FileMode.Open))
                 {
-                    byte[] buffer2 = new byte[8];
-                    stream.Read(buffer2, 0, buffer2.Length);
-                    double key = BitConverter.ToDouble(buffer2, 0);
-                    byte[] buffer3 = new byte[4];
-                    stream.Read(buffer3, 0, buffer3.Length);
+                    byte[] buffer = new byte[4];
+                    stream.Read(buffer, 0, buffer.Length);
+                    int length = BitConverter.ToInt32(buffer, 0);
 
-                    data.Add(key, Color.FromArgb(buffer3[0], buffer3[1], buffer3[2], buffer3[3]));
+                    for (int k=0; k < length; k++)
+                    {
+                        byte[] buffer2 = new byte[8];
+                        stream.Read(buffer2, 0, buffer2.Length);
+                        double key = BitConverter.ToDouble(buffer2, 0);
+                        byte[] buffer3 = new byte[4];
+                        stream.Read(buffer3, 0, buffer3.Length);
+
+                        data.Add(key, Color.FromArgb(buffer3[0], buffer3[1], buffer3[2], buffer3[3]));
+                    }
                 }
-
-                stream.Close();
 
                 // The loaded points go into a new picker, which replaces the current one only
                 // after the whole file has been read, so a failed read leaves the old function in
