@@ -346,6 +346,7 @@ namespace Taltalia
                 lastpoint = currentpoint;
                 first = false;
             }
+            BlackPen.Dispose();
 
             int colorpickersize = getDrawDotSize(picHist);
             // The marker size follows the control size but is limited to 6..14 pixels.
@@ -370,12 +371,14 @@ namespace Taltalia
                 if (area.Y + area.Height >= picHist.Height)
                     area.Y = picHist.Height - area.Height - 1;
 
-                g.FillRectangle(new SolidBrush(outlinecol), area);
+                using (SolidBrush brush = new SolidBrush(outlinecol))
+                    g.FillRectangle(brush, area);
 
                 if (transp.isSelected(item.Key))
                     outlinecol = Color.Blue;
 
-                g.DrawRectangle(new Pen(outlinecol), area);
+                using (Pen pen = new Pen(outlinecol))
+                    g.DrawRectangle(pen, area);
             }
         }
 
@@ -521,10 +524,12 @@ namespace Taltalia
             // gradient shows. The colour alternates when (x+y) is an odd multiple of cw.
             for (int y = 0; y < height; y += cw)
                 for (int x = 0; x < width; x += cw)
-                    if ((x + y) % height == 0)
+                    if ((x + y) % (2 * cw) == 0)
                         g.FillRectangle(brightbrush, x, y, cw, cw);
                     else
                         g.FillRectangle(darkbrush, x, y, cw, cw);
+            brightbrush.Dispose();
+            darkbrush.Dispose();
 
 
             SortedList<double, Color> data = transp.getTransferData();
@@ -544,11 +549,13 @@ namespace Taltalia
                     {
                         double weight = (k - fromIndex0255) / (double)(toIndex0255 - fromIndex0255);
                         Color blended = linBlendCol(previtem.Value.Value, item.Value, weight);
-                        g.DrawLine(new Pen(blended), k, 0, k, (height - 1));
+                        using (Pen pen = new Pen(blended))
+                            g.DrawLine(pen, k, 0, k, (height - 1));
                     }
 
                     if (item.Key == 1.0)
-                        g.DrawLine(new Pen(item.Value), width - 1, 0, width - 1, height - 1);
+                        using (Pen pen = new Pen(item.Value))
+                            g.DrawLine(pen, width - 1, 0, width - 1, height - 1);
                 }
 
                 previtem = item;
