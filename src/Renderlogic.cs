@@ -326,8 +326,9 @@ namespace Taltalia
                             quadXHalfDim = (float)volumeData.Y / (2 * (float)volumeData.Z);
                             quadYHalfDim = 0.5f;
                         }
-                        // The step of one auto-slicing frame. Example: X = 101 gives 0.01.
-                        increment = 1f / (volumeData.X - 1);
+                        // The step of one auto-slicing frame, one slice of the filled range.
+                        // Example: X = 101, padded to 128, gives (101 / 128) / 100.
+                        increment = maxTexCoordX / (volumeData.X - 1);
                         // The slice coordinate is limited to the filled part of the padded
                         // texture, not to 1.
                         currentMaxSlicingPos = maxTexCoordX;
@@ -345,7 +346,7 @@ namespace Taltalia
                             quadXHalfDim = (float)volumeData.X / (2 * (float)volumeData.Z);
                             quadYHalfDim = 0.5f;
                         }
-                        increment = 1f / (volumeData.Y - 1);
+                        increment = maxTexCoordY / (volumeData.Y - 1);
                         currentMaxSlicingPos = maxTexCoordY;
                         currentAxisDim = volumeData.Y;
                         break;
@@ -361,7 +362,7 @@ namespace Taltalia
                             quadXHalfDim = (float)volumeData.X / (2 * (float)volumeData.Y);
                             quadYHalfDim = 0.5f;
                         }
-                        increment = 1f / (volumeData.Z - 1);
+                        increment = maxTexCoordZ / (volumeData.Z - 1);
                         currentMaxSlicingPos = maxTexCoordZ;
                         currentAxisDim = volumeData.Z;
                         break;
