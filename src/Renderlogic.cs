@@ -448,10 +448,15 @@ namespace Taltalia
         {
             // Generierung der 1d textur für die transferfunktion
             int[] handle = new int[1];
+            // A new handle is generated each time a file is loaded, so the one of the previous file
+            // is deleted first. The data itself is uploaded through reload1dTexture.
+            if (transferFunctionTextureHandle > 0)
+            {
+                handle[0] = transferFunctionTextureHandle;
+                gl.glDeleteTextures(1, handle);
+            }
             gl.glGenTextures(1, handle);
             transferFunctionTextureHandle = handle[0];
-            // A new handle is generated each time a file is loaded. The data itself is uploaded
-            // through reload1dTexture.
             reload1dTexture();
         }
 
