@@ -24,19 +24,17 @@ namespace Taltalia
                 int anzahl = dimx * dimy * dimz;
 
                 UInt16[] templist = new UInt16[anzahl];
-                UInt16 maxGrau = UInt16.MaxValue;
-                UInt16 minGrau = 0;
+                UInt16 minGrau = UInt16.MaxValue;
+                UInt16 maxGrau = 0;
                 int i;
 
                 for (i = 0; i < anzahl; i++)
                 {
                     templist[i] = br.ReadUInt16();
-                    // Despite the names, maxGrau ends up holding the smallest value and minGrau the
-                    // largest.
-                    if (templist[i] < maxGrau)
-                        maxGrau = templist[i];
-                    if (templist[i] > minGrau)
+                    if (templist[i] < minGrau)
                         minGrau = templist[i];
+                    if (templist[i] > maxGrau)
+                        maxGrau = templist[i];
                 }
 
                 // A flat volume would make the scaling divisor zero.
@@ -45,12 +43,12 @@ namespace Taltalia
 
                 dataarr = new float[anzahl];
 
-                double dif = minGrau - maxGrau;
+                double dif = maxGrau - minGrau;
                 for (i = 0; i < templist.Length; i++)
                 {
                     // Maps the smallest value to 0 and the largest to 1, e.g. range 100..300, value
                     // 200 gives 0.5.
-                    dataarr[i] = (float)((templist[i] - maxGrau) / dif);
+                    dataarr[i] = (float)((templist[i] - minGrau) / dif);
                 }
             }
         }
