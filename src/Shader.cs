@@ -1,5 +1,4 @@
 using System;
-using System.Collections.Generic;
 using System.IO;
 
 namespace Taltalia
@@ -24,8 +23,6 @@ namespace Taltalia
 
             //Vertex - Shader
             StreamReader vertex = new StreamReader(path + ".vert");
-            List<string> line = new List<string>();
-            List<int> LineLength = new List<int>();
             string[] temp = new string[1] { vertex.ReadToEnd() };
             vertex.Close();
             vertexShader = compile((int)CSGL12.GLenum.GL_VERTEX_SHADER_ARB, temp);
@@ -33,8 +30,6 @@ namespace Taltalia
 
             //Fragment - Shader
             StreamReader fragment = new StreamReader(path + ".frag");
-            line = new List<string>();
-            LineLength = new List<int>();
             temp = new string[1] { fragment.ReadToEnd() };
             fragment.Close();
             fragmentShader = compile((int)CSGL12.GLenum.GL_FRAGMENT_SHADER_ARB, temp);
