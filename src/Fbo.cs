@@ -49,11 +49,11 @@ namespace Taltalia
 	        // Automatic mipmap generation is requested, but the NEAREST min filter never samples
 	        // the extra levels.
 	        gl.glTexParameteri((int) GL.GL_TEXTURE_2D,(int) GL.GL_GENERATE_MIPMAP,1); 
-            int format = (int)GL.GL_RGBA8, iformat=(int)GL.GL_BGRA; 
+            int iformat = (int)GL.GL_RGBA8, format=(int)GL.GL_BGRA; 
             byte[] data=null;
 	        // A null data array only allocates storage; the contents stay undefined until
 	        // something is rendered into the framebuffer.
-	        gl.glTexImage2D((int)GL.GL_TEXTURE_2D, 0,format, width, height,0,iformat, (int)GL.GL_UNSIGNED_BYTE,data); 
+	        gl.glTexImage2D((int)GL.GL_TEXTURE_2D, 0,iformat, width, height,0,format, (int)GL.GL_UNSIGNED_BYTE,data); 
             gl.glBindTexture((int)GL.GL_TEXTURE_2D,0);
             //Depth
             gl.glActiveTexture((int)GL.GL_TEXTURE0 + depthUnit);
@@ -90,12 +90,12 @@ namespace Taltalia
         {
             this.width = width;
             this.height = height;
-            int format = (int)GL.GL_RGBA8, iformat = (int)GL.GL_BGRA;
+            int iformat = (int)GL.GL_RGBA8, format = (int)GL.GL_BGRA;
             byte[] data = null;
             // bindTexture also changes the active unit, and unbindTexture sets it back to unit 0,
             // not to the unit that was active before.
             bindTexture();
-            gl.glTexImage2D((int)GL.GL_TEXTURE_2D, 0, format, this.width, this.height, 0, iformat, (int)GL.GL_UNSIGNED_BYTE, data);
+            gl.glTexImage2D((int)GL.GL_TEXTURE_2D, 0, iformat, this.width, this.height, 0, format, (int)GL.GL_UNSIGNED_BYTE, data);
             unbindTexture();
 
             bindDepth();
