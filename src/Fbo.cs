@@ -40,45 +40,45 @@ namespace Taltalia
         void build()
         {
             //Textur
-            gl.glActiveTexture((int) GL.GL_TEXTURE0 + textureUnit);
-	        gl.glBindTexture ((int) GL.GL_TEXTURE_2D ,textureHandle); 
-	        gl.glTexParameteri((int) GL.GL_TEXTURE_2D,(int) GL.GL_TEXTURE_WRAP_S,(int)GL.GL_REPEAT);
-            gl.glTexParameteri((int) GL.GL_TEXTURE_2D,(int)GL.GL_TEXTURE_WRAP_T,(int)GL.GL_REPEAT);
-	        gl.glTexParameteri ((int) GL.GL_TEXTURE_2D,(int)GL.GL_TEXTURE_MIN_FILTER,(int) GL.GL_NEAREST);
-	        gl.glTexParameteri ((int) GL.GL_TEXTURE_2D,(int)GL.GL_TEXTURE_MAG_FILTER,(int) GL.GL_NEAREST);
+            gl.glActiveTexture(GL.GL_TEXTURE0 + textureUnit);
+	        gl.glBindTexture (GL.GL_TEXTURE_2D ,textureHandle); 
+	        gl.glTexParameteri(GL.GL_TEXTURE_2D,GL.GL_TEXTURE_WRAP_S,GL.GL_REPEAT);
+            gl.glTexParameteri(GL.GL_TEXTURE_2D,GL.GL_TEXTURE_WRAP_T,GL.GL_REPEAT);
+	        gl.glTexParameteri (GL.GL_TEXTURE_2D,GL.GL_TEXTURE_MIN_FILTER,GL.GL_NEAREST);
+	        gl.glTexParameteri (GL.GL_TEXTURE_2D,GL.GL_TEXTURE_MAG_FILTER,GL.GL_NEAREST);
 	        // Automatic mipmap generation is requested, but the NEAREST min filter never samples
 	        // the extra levels.
-	        gl.glTexParameteri((int) GL.GL_TEXTURE_2D,(int) GL.GL_GENERATE_MIPMAP,1); 
-            int iformat = (int)GL.GL_RGBA8, format=(int)GL.GL_BGRA; 
+	        gl.glTexParameteri(GL.GL_TEXTURE_2D,GL.GL_GENERATE_MIPMAP,1); 
+            int iformat = GL.GL_RGBA8, format=GL.GL_BGRA; 
             byte[] data=null;
 	        // A null data array only allocates storage; the contents stay undefined until
 	        // something is rendered into the framebuffer.
-	        gl.glTexImage2D((int)GL.GL_TEXTURE_2D, 0,iformat, width, height,0,format, (int)GL.GL_UNSIGNED_BYTE,data); 
-            gl.glBindTexture((int)GL.GL_TEXTURE_2D,0);
+	        gl.glTexImage2D(GL.GL_TEXTURE_2D, 0,iformat, width, height,0,format, GL.GL_UNSIGNED_BYTE,data); 
+            gl.glBindTexture(GL.GL_TEXTURE_2D,0);
             //Depth
-            gl.glActiveTexture((int)GL.GL_TEXTURE0 + depthUnit);
-	        gl.glBindTexture ((int) GL.GL_TEXTURE_2D ,depthHandle); 
-	        gl.glTexParameteri((int) GL.GL_TEXTURE_2D,(int) GL.GL_TEXTURE_WRAP_S,(int)GL.GL_REPEAT);
-            gl.glTexParameteri((int) GL.GL_TEXTURE_2D,(int)GL.GL_TEXTURE_WRAP_T,(int)GL.GL_REPEAT);
-	        gl.glTexParameteri ((int) GL.GL_TEXTURE_2D,(int)GL.GL_TEXTURE_MIN_FILTER,(int) GL.GL_NEAREST);
-	        gl.glTexParameteri ((int) GL.GL_TEXTURE_2D,(int)GL.GL_TEXTURE_MAG_FILTER,(int) GL.GL_NEAREST);
+            gl.glActiveTexture(GL.GL_TEXTURE0 + depthUnit);
+	        gl.glBindTexture (GL.GL_TEXTURE_2D ,depthHandle); 
+	        gl.glTexParameteri(GL.GL_TEXTURE_2D,GL.GL_TEXTURE_WRAP_S,GL.GL_REPEAT);
+            gl.glTexParameteri(GL.GL_TEXTURE_2D,GL.GL_TEXTURE_WRAP_T,GL.GL_REPEAT);
+	        gl.glTexParameteri (GL.GL_TEXTURE_2D,GL.GL_TEXTURE_MIN_FILTER,GL.GL_NEAREST);
+	        gl.glTexParameteri (GL.GL_TEXTURE_2D,GL.GL_TEXTURE_MAG_FILTER,GL.GL_NEAREST);
             // The compare settings make a shader sampling this texture get a comparison result
             // against the stored depth, not the raw depth value.
-            gl.glTexParameteri((int)GL.GL_TEXTURE_2D, (int)GL.GL_DEPTH_TEXTURE_MODE_ARB, (int)GL.GL_INTENSITY);
-            gl.glTexParameteri((int)GL.GL_TEXTURE_2D, (int)GL.GL_TEXTURE_COMPARE_MODE_ARB, (int)GL.GL_COMPARE_R_TO_TEXTURE);
-            gl.glTexParameteri((int)GL.GL_TEXTURE_2D, (int)GL.GL_TEXTURE_COMPARE_FUNC_ARB, (int)GL.GL_LEQUAL);
-            gl.glTexImage2D((int)GL.GL_TEXTURE_2D, 0, (int)GL.GL_DEPTH_COMPONENT24, width, height, 0, (int)GL.GL_DEPTH_COMPONENT, (int)GL.GL_UNSIGNED_BYTE, data);
-            gl.glBindTexture((int)GL.GL_TEXTURE_2D, 0);
+            gl.glTexParameteri(GL.GL_TEXTURE_2D, GL.GL_DEPTH_TEXTURE_MODE_ARB, GL.GL_INTENSITY);
+            gl.glTexParameteri(GL.GL_TEXTURE_2D, GL.GL_TEXTURE_COMPARE_MODE_ARB, GL.GL_COMPARE_R_TO_TEXTURE);
+            gl.glTexParameteri(GL.GL_TEXTURE_2D, GL.GL_TEXTURE_COMPARE_FUNC_ARB, GL.GL_LEQUAL);
+            gl.glTexImage2D(GL.GL_TEXTURE_2D, 0, GL.GL_DEPTH_COMPONENT24, width, height, 0, GL.GL_DEPTH_COMPONENT, GL.GL_UNSIGNED_BYTE, data);
+            gl.glBindTexture(GL.GL_TEXTURE_2D, 0);
 
             //FBO
-            gl.glBindFramebufferEXT((int) GL.GL_FRAMEBUFFER_EXT,fboHandle);
-            gl.glFramebufferTexture2DEXT((int)GL.GL_FRAMEBUFFER_EXT, (int)GL.GL_COLOR_ATTACHMENT0_EXT, (int)GL.GL_TEXTURE_2D, textureHandle, 0);
-            gl.glFramebufferTexture2DEXT((int)GL.GL_FRAMEBUFFER_EXT, (int)GL.GL_DEPTH_ATTACHMENT_EXT, (int)GL.GL_TEXTURE_2D, depthHandle, 0);
+            gl.glBindFramebufferEXT(GL.GL_FRAMEBUFFER_EXT,fboHandle);
+            gl.glFramebufferTexture2DEXT(GL.GL_FRAMEBUFFER_EXT, GL.GL_COLOR_ATTACHMENT0_EXT, GL.GL_TEXTURE_2D, textureHandle, 0);
+            gl.glFramebufferTexture2DEXT(GL.GL_FRAMEBUFFER_EXT, GL.GL_DEPTH_ATTACHMENT_EXT, GL.GL_TEXTURE_2D, depthHandle, 0);
             // Both checks only print their findings and do not throw, so construction finishes
             // even when the framebuffer is incomplete.
             Renderlogic.getError(gl);
             getFboError();
-            gl.glBindFramebufferEXT((int) GL.GL_FRAMEBUFFER_EXT,0);
+            gl.glBindFramebufferEXT(GL.GL_FRAMEBUFFER_EXT,0);
         }
 
         /// <summary>
@@ -90,16 +90,16 @@ namespace Taltalia
         {
             this.width = width;
             this.height = height;
-            int iformat = (int)GL.GL_RGBA8, format = (int)GL.GL_BGRA;
+            int iformat = GL.GL_RGBA8, format = GL.GL_BGRA;
             byte[] data = null;
             // bindTexture also changes the active unit, and unbindTexture sets it back to unit 0,
             // not to the unit that was active before.
             bindTexture();
-            gl.glTexImage2D((int)GL.GL_TEXTURE_2D, 0, iformat, this.width, this.height, 0, format, (int)GL.GL_UNSIGNED_BYTE, data);
+            gl.glTexImage2D(GL.GL_TEXTURE_2D, 0, iformat, this.width, this.height, 0, format, GL.GL_UNSIGNED_BYTE, data);
             unbindTexture();
 
             bindDepth();
-            gl.glTexImage2D((int)GL.GL_TEXTURE_2D, 0, (int)GL.GL_DEPTH_COMPONENT24, this.width, this.height, 0, (int)GL.GL_DEPTH_COMPONENT, (int)GL.GL_UNSIGNED_BYTE, data);
+            gl.glTexImage2D(GL.GL_TEXTURE_2D, 0, GL.GL_DEPTH_COMPONENT24, this.width, this.height, 0, GL.GL_DEPTH_COMPONENT, GL.GL_UNSIGNED_BYTE, data);
             unbindDepth();
         }
 
@@ -121,26 +121,26 @@ namespace Taltalia
 
         public void bindFBO()
         {
-            gl.glBindFramebufferEXT((int) GL.GL_FRAMEBUFFER_EXT,fboHandle);
+            gl.glBindFramebufferEXT(GL.GL_FRAMEBUFFER_EXT,fboHandle);
             // Without redirecting the draw buffer to the colour attachment, drawing would still
             // target the default back buffer.
-            gl.glDrawBuffer((int) GL.GL_COLOR_ATTACHMENT0_EXT);
-            gl.glClear((int) GL.GL_COLOR_BUFFER_BIT | (int) GL.GL_DEPTH_BUFFER_BIT);
+            gl.glDrawBuffer(GL.GL_COLOR_ATTACHMENT0_EXT);
+            gl.glClear(GL.GL_COLOR_BUFFER_BIT | GL.GL_DEPTH_BUFFER_BIT);
         }
 
         public void unbindFBO()
         {
-            gl.glBindFramebufferEXT((int) GL.GL_FRAMEBUFFER_EXT,0);
-            gl.glDrawBuffer((int) GL.GL_BACK);
+            gl.glBindFramebufferEXT(GL.GL_FRAMEBUFFER_EXT,0);
+            gl.glDrawBuffer(GL.GL_BACK);
             // Clears the window's back buffer as well, so anything drawn there before this call is
             // discarded.
-            gl.glClear((int) GL.GL_COLOR_BUFFER_BIT | (int) GL.GL_DEPTH_BUFFER_BIT);
+            gl.glClear(GL.GL_COLOR_BUFFER_BIT | GL.GL_DEPTH_BUFFER_BIT);
         }
 
         public void bindTexture()
         {
-            gl.glActiveTexture((int) GL.GL_TEXTURE0 + textureUnit);
-            gl.glBindTexture((int) GL.GL_TEXTURE_2D,textureHandle);
+            gl.glActiveTexture(GL.GL_TEXTURE0 + textureUnit);
+            gl.glBindTexture(GL.GL_TEXTURE_2D,textureHandle);
         }
 
         /// <summary>
@@ -149,20 +149,20 @@ namespace Taltalia
         /// </summary>
         public void unbindTexture()
         {
-            gl.glBindTexture((int) GL.GL_TEXTURE_2D,0);
-            gl.glActiveTexture((int) GL.GL_TEXTURE0);
+            gl.glBindTexture(GL.GL_TEXTURE_2D,0);
+            gl.glActiveTexture(GL.GL_TEXTURE0);
         }
 
         public void bindDepth()
         {
-            gl.glActiveTexture((int)GL.GL_TEXTURE0 + depthUnit);
-            gl.glBindTexture((int)GL.GL_TEXTURE_2D, depthHandle);
+            gl.glActiveTexture(GL.GL_TEXTURE0 + depthUnit);
+            gl.glBindTexture(GL.GL_TEXTURE_2D, depthHandle);
         }
 
         public void unbindDepth()
         {
-            gl.glBindTexture((int)GL.GL_TEXTURE_2D, 0);
-            gl.glActiveTexture((int)GL.GL_TEXTURE0);
+            gl.glBindTexture(GL.GL_TEXTURE_2D, 0);
+            gl.glActiveTexture(GL.GL_TEXTURE0);
         }
 
         public int getTextureUnit()
@@ -176,9 +176,9 @@ namespace Taltalia
         /// </summary>
         public void genMipMap()
         {	
-            gl.glBindTexture((int) GL.GL_TEXTURE_2D,textureHandle);
-            gl.glGenerateMipmapEXT((int) GL.GL_TEXTURE_2D);
-            gl.glBindTexture((int) GL.GL_TEXTURE_2D,0);
+            gl.glBindTexture(GL.GL_TEXTURE_2D,textureHandle);
+            gl.glGenerateMipmapEXT(GL.GL_TEXTURE_2D);
+            gl.glBindTexture(GL.GL_TEXTURE_2D,0);
         }
 
         /// <summary>
@@ -187,33 +187,33 @@ namespace Taltalia
         /// </summary>
         public void getFboError()
         {
-            int errCode = gl.glCheckFramebufferStatusEXT((int) GL.GL_FRAMEBUFFER_EXT);
-            if (errCode != (int)GL.GL_FRAMEBUFFER_COMPLETE_EXT)
+            int errCode = gl.glCheckFramebufferStatusEXT(GL.GL_FRAMEBUFFER_EXT);
+            if (errCode != GL.GL_FRAMEBUFFER_COMPLETE_EXT)
             {
                 // Kept when the status code is not one of the listed cases, including 0, which is
                 // returned when the check itself fails.
                 string text = "none?!";
                 switch (errCode)
                 {
-                    case (int)GL.GL_FRAMEBUFFER_INCOMPLETE_ATTACHMENT_EXT:
+                    case GL.GL_FRAMEBUFFER_INCOMPLETE_ATTACHMENT_EXT:
                         text = "Incomplete attachment";
                         break;
-                    case (int) GL.GL_FRAMEBUFFER_INCOMPLETE_MISSING_ATTACHMENT_EXT:
+                    case GL.GL_FRAMEBUFFER_INCOMPLETE_MISSING_ATTACHMENT_EXT:
                         text = "Missing attachment";
                         break;
-                    case (int)GL.GL_FRAMEBUFFER_INCOMPLETE_DIMENSIONS_EXT:
+                    case GL.GL_FRAMEBUFFER_INCOMPLETE_DIMENSIONS_EXT:
                         text = "Incomplete dimensions";
                         break;
-                    case (int)GL.GL_FRAMEBUFFER_INCOMPLETE_FORMATS_EXT:
+                    case GL.GL_FRAMEBUFFER_INCOMPLETE_FORMATS_EXT:
                         text = "Incomplete formats";
                         break;
-                    case (int)GL.GL_FRAMEBUFFER_INCOMPLETE_DRAW_BUFFER_EXT:
+                    case GL.GL_FRAMEBUFFER_INCOMPLETE_DRAW_BUFFER_EXT:
                         text = "Incomplete draw buffer";
                         break;
-                    case (int)GL.GL_FRAMEBUFFER_INCOMPLETE_READ_BUFFER_EXT:
+                    case GL.GL_FRAMEBUFFER_INCOMPLETE_READ_BUFFER_EXT:
                         text = "Incomplete read buffer";
                         break;
-                    case (int)GL.GL_FRAMEBUFFER_UNSUPPORTED_EXT:
+                    case GL.GL_FRAMEBUFFER_UNSUPPORTED_EXT:
                         text = "Framebufferobjects unsupported";
                         break;
                 }
