@@ -722,7 +722,7 @@ namespace Taltalia
             // reset of all routins
             gl.glLoadIdentity();
             // translate along z-axis for camera distance
-            gl.glTranslatef(0.0f, 0.0f, -4f * view3dZoom);
+            gl.glTranslatef(0.0f, 0.0f, -PERSPCAMDIST * view3dZoom);
             // rotation
             gl.glRotatef(-view3dRotZ, 1.0f, 0.0f, 0.0f);
             gl.glRotatef(view3dRotX, 0.0f, 1.0f, 0.0f);
@@ -738,7 +738,7 @@ namespace Taltalia
             gl.glRotatef(-view3dRotY, 0.0f, 0.0f, 1.0f);
             gl.glRotatef(-view3dRotX, 0.0f, 1.0f, 0.0f);
             gl.glRotatef(view3dRotZ, 1.0f, 0.0f, 0.0f);
-            gl.glTranslatef(0.0f, 0.0f, 4f * view3dZoom);
+            gl.glTranslatef(0.0f, 0.0f, PERSPCAMDIST * view3dZoom);
             gl.glGetFloatv(GL.GL_MODELVIEW_MATRIX, modelView);
             gl.glPopMatrix();
 
@@ -851,7 +851,7 @@ namespace Taltalia
         {
             // Matches the ortho bounds of setProjection (±0.6, with the longer side scaled by
             // aspectRatio), so the quad fills the viewport exactly at z = -1.
-            float viewDistance = 0.6f;
+            float viewDistance = VIEWCONST2D;
             float ratio = viewDistance;
             if (aspectRatio < 1f)
                 ratio *= 1f / aspectRatio;
