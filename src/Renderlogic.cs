@@ -794,13 +794,13 @@ namespace Taltalia
 
             // set ray distance unit 
             // (dissolution passed by a ray)
-            float diag = (float)Math.Sqrt(Math.Pow((double)volumeData.X,2) + Math.Pow((double)volumeData.Y, 2) + Math.Pow((double)volumeData.Z, 2));
+            float diag = (float)Math.Sqrt(Math.Pow(volumeData.X, 2) + Math.Pow(volumeData.Y, 2) + Math.Pow(volumeData.Z, 2));
             uniform = shader.getUniformLocation("dz");
             gl.glUniform1f(uniform, 1f/diag);
 
             // set max number of dissolution
             uniform = shader.getUniformLocation("maxrange");
-            // The step limit is 1.5 times the diagonal, rounded up: 666 for the 256³ example.
+            // The step limit is 1.5 times the diagonal, rounded up: 666 for a 256³ volume.
             gl.glUniform1i(uniform, (int)Math.Ceiling((diag+diag*.5)));
 
             // set modelView matrix
