@@ -485,15 +485,15 @@ namespace Taltalia
                     // wins. Example: Length 256, keys 0.0, 0.5, 1.0 give slots 0..127 and
                     // 127..255. Slots are written only by segments, so at least the points 0.0 and
                     // 1.0 must exist for the whole table to be covered.
-                    int fromIndex0255 = (int)(previtem.Value.Key * (Length - 1));
-                    int toIndex0255 = (int)(item.Key * (Length - 1));
+                    int fromIndex = (int)(previtem.Value.Key * (Length - 1));
+                    int toIndex = (int)(item.Key * (Length - 1));
 
-                    for (int k = fromIndex0255; k <= toIndex0255; k++ )
+                    for (int k = fromIndex; k <= toIndex; k++ )
                     {
                         // When two keys truncate to the same slot, the divisor would be zero, so
                         // that slot takes the right point's colour, as a slot at a segment's end
                         // does.
-                        double weight = toIndex0255 == fromIndex0255 ? 1.0 : (k - fromIndex0255) / (double)(toIndex0255 - fromIndex0255);
+                        double weight = toIndex == fromIndex ? 1.0 : (k - fromIndex) / (double)(toIndex - fromIndex);
                         Color blended = linBlendCol(previtem.Value.Value, item.Value, weight);
                         retarray[4 * k]     = blended.R / 255.0f;
                         retarray[4 * k + 1] = blended.G / 255.0f;
@@ -540,14 +540,14 @@ namespace Taltalia
             {
                 if (previtem != null)
                 {
-                    int fromIndex0255 = (int)(previtem.Value.Key * (width - 1));
-                    int toIndex0255 = (int)(item.Key * (width - 1));
+                    int fromIndex = (int)(previtem.Value.Key * (width - 1));
+                    int toIndex = (int)(item.Key * (width - 1));
 
                     // The right end is excluded here. Because of that, the column at width-1 is
                     // painted separately when the segment ends at 1.0.
-                    for (int k = fromIndex0255; k < toIndex0255; k++)
+                    for (int k = fromIndex; k < toIndex; k++)
                     {
-                        double weight = (k - fromIndex0255) / (double)(toIndex0255 - fromIndex0255);
+                        double weight = (k - fromIndex) / (double)(toIndex - fromIndex);
                         Color blended = linBlendCol(previtem.Value.Value, item.Value, weight);
                         using (Pen pen = new Pen(blended))
                             g.DrawLine(pen, k, 0, k, (height - 1));
