@@ -274,7 +274,7 @@ namespace Taltalia
                     Color oldcol = transp.getTransferData()[snap.Value];
                     // Recolouring an existing point keeps its alpha. The click height sets alpha
                     // only for newly added points.
-                    transp.getTransferData()[snap.Value] = Color.FromArgb((int)oldcol.A, newcol);
+                    transp.getTransferData()[snap.Value] = Color.FromArgb(oldcol.A, newcol);
                 }
             }
 
@@ -470,7 +470,6 @@ namespace Taltalia
             if (Mode != InterpolateMode.Linear)
                 throw new ArgumentException("Keine Unterstützung anderer Modi als InterpolateMode.Linear");
 
-            SortedList<double, Color> data = transp.getTransferData();
             float[] retarray = new float[Length * 4];
 
 
@@ -531,8 +530,6 @@ namespace Taltalia
             brightbrush.Dispose();
             darkbrush.Dispose();
 
-
-            SortedList<double, Color> data = transp.getTransferData();
 
             KeyValuePair<double, Color>? previtem = null;
 
