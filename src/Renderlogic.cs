@@ -851,17 +851,17 @@ namespace Taltalia
         {
             // Matches the ortho bounds of setProjection (±0.6, with the longer side scaled by
             // aspectRatio), so the quad fills the viewport exactly at z = -1.
-            float viewDistance = VIEWCONST2D;
-            float ratio = viewDistance;
+            float halfWidth = VIEWCONST2D;
+            float halfHeight = halfWidth;
             if (aspectRatio < 1f)
-                ratio *= 1f / aspectRatio;
+                halfHeight *= 1f / aspectRatio;
             else
-                viewDistance *= aspectRatio;
+                halfWidth *= aspectRatio;
 
-            gl.glTexCoord2f(0f, 0f); gl.glVertex3f(-viewDistance, -ratio, -1f);
-            gl.glTexCoord2f(1f, 0f); gl.glVertex3f(viewDistance, -ratio, -1f);
-            gl.glTexCoord2f(1f, 1f); gl.glVertex3f(viewDistance, ratio, -1f);
-            gl.glTexCoord2f(0f, 1f); gl.glVertex3f(-viewDistance, ratio, -1f);
+            gl.glTexCoord2f(0f, 0f); gl.glVertex3f(-halfWidth, -halfHeight, -1f);
+            gl.glTexCoord2f(1f, 0f); gl.glVertex3f(halfWidth, -halfHeight, -1f);
+            gl.glTexCoord2f(1f, 1f); gl.glVertex3f(halfWidth, halfHeight, -1f);
+            gl.glTexCoord2f(0f, 1f); gl.glVertex3f(-halfWidth, halfHeight, -1f);
 
         }
 
